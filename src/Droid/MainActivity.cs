@@ -1,0 +1,92 @@
+using System;
+
+using Java.Lang;
+using Android.Util;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Android.Provider;
+
+namespace TelmeRix.Droid
+{
+    [Activity(Label = "TelmeRix", 
+              MainLauncher = true,
+              ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation,
+              ScreenOrientation = Android.Content.PM.ScreenOrientation.Landscape,
+              Theme = "@style/MyTheme")]
+    public class MainActivity : Xamarin.Forms.Platform.Android.FormsApplicationActivity
+    {
+
+        protected PowerManager.WakeLock mWakeLock;
+        private MainPageCO appPage;
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            global::Xamarin.Forms.Forms.Init(this, bundle);
+            // Set before the page is built, so the responder has the name before any request it
+            // handles.
+            ServerResponder.ResponseName = GetDeviceName();
+            PowerManager powerManager = (PowerManager)GetSystemService(Context.PowerService);
+            // ScreenBright keeps the screen on while the app runs; it is acquired here and never
+            // released in this class.
+            mWakeLock = powerManager.NewWakeLock(WakeLockFlags.ScreenBright, "My Tag");
+            mWakeLock.Acquire();
+            var ap = new App();
+            // The cast expects App.MainPage to be a MainPageCO; any other page type throws
+            // InvalidCastException here.
+            appPage = (MainPageCO)ap.MainPage;
+            LoadApplication(ap);
+            this.Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.HideNavigation;
+        }
+        protected override void OnPause()
+        {
+            base.OnPause();
+        }
+        protected override void OnStop()
+        {
+            base.OnStop();
+        }
+        protected override void OnResume()
+        {
+            base.OnResume();
+            // Runs on first start and on every return, so the splash is shown again each time the
+            // activity resumes.
+            appPage.myVM.SetSplash();
+        }
+
+        public string GetDeviceName()
+        {
+            string manufacturer = Build.Manufacturer;
+            string model = Build.Model;
+            // Avoids a doubled brand when the model string already starts with the manufacturer
+            // name.
+            if (model.StartsWith(manufacturer))
+            {
+                return capitalize(model);
+            }
+            return capitalize(manufacturer) + " " + model;
+        }
+
+        public string capitalize(string str)
+        {
+            if (str == null)
+            {
+                return null;
+            }
+
+            // Uppercases only the first character; a one-character or empty string is uppercased
+            // whole.
+            if (str.Length > 1)
+            {
+                return char.ToUpper(str[0]) + str.Substring(1);
+            }
+            return str.ToUpper();
+        }
+    }
+}
