@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TelmeRix
+{
+    public class App : Application
+    {
+        public App()
+        {
+            MainPage = new MainPageCO();
+        }
+    }
+}
