@@ -223,6 +223,10 @@ namespace TelmeRix
         {
             lock (IOLocker)
             {
+                if (patternIO != null)
+                {
+                    patternIO.Restart();
+                }
             }
         }
 
