@@ -32,16 +32,17 @@ namespace Xamarin.Forms
             public override double ScalingFactor => 1;
         }
 
+        /// <summary>Only the members that the app's run calls answer.</summary>
         private class PlatformServices : IPlatformServices
         {
             public bool IsInvokeRequired => Thread.CurrentThread != Host.MainThread;
             public void BeginInvokeOnMainThread(Action action) => Host.Post(action);
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string RuntimePlatform => Device.Android;
             public OSAppTheme RequestedTheme => OSAppTheme.Dark;
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
                 new SizeRequest(new Size(widthConstraint, heightConstraint)); // takes all the room given
+            public string RuntimePlatform => throw new NotSupportedException();
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => throw new NotSupportedException();
             public Ticker CreateTicker() => throw new NotSupportedException();
             public string GetHash(string input) => throw new NotSupportedException();
             public string GetMD5Hash(string input) => throw new NotSupportedException();
