@@ -77,7 +77,7 @@ namespace TelmeRix
                 }
                 catch (Exception e) when (e is IOException || e is ObjectDisposedException)
                 {
-                    // Restart closed the connection.
+                    // The connection was dropped by Restart or reset by the server.
                 }
                 client.Dispose();
                 Device.BeginInvokeOnMainThread(() =>
