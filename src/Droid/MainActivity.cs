@@ -33,10 +33,9 @@ namespace TelmeRix.Droid
             // handles.
             ServerResponder.ResponseName = GetDeviceName();
             PowerManager powerManager = (PowerManager)GetSystemService(Context.PowerService);
-            // ScreenBright keeps the screen on while the app runs; it is acquired here and never
-            // released in this class.
+            // ScreenBright keeps the screen on while the app is in front; it is acquired in OnResume
+            // and released in OnPause.
             mWakeLock = powerManager.NewWakeLock(WakeLockFlags.ScreenBright, "My Tag");
-            mWakeLock.Acquire();
             var ap = new App();
             // The cast expects App.MainPage to be a MainPageCO; any other page type throws
             // InvalidCastException here.
@@ -47,6 +46,7 @@ namespace TelmeRix.Droid
         protected override void OnPause()
         {
             base.OnPause();
+            mWakeLock.Release();
         }
         protected override void OnStop()
         {
@@ -55,6 +55,7 @@ namespace TelmeRix.Droid
         protected override void OnResume()
         {
             base.OnResume();
+            mWakeLock.Acquire();
             // Runs on first start and on every return, so the splash is shown again each time the
             // activity resumes.
             appPage.myVM.SetSplash();

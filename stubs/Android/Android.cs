@@ -91,6 +91,11 @@ namespace Android.OS
             {
                 Console.WriteLine("wake lock: " + Flags);
             }
+
+            public void Release()
+            {
+                Console.WriteLine("wake lock: released");
+            }
         }
     }
 }

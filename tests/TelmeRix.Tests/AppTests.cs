@@ -118,10 +118,15 @@ namespace TelmeRix.Tests
         [Fact]
         public void ReturnToAppShowsSplashUntilNextPattern()
         {
+            var device = new StringWriter();
+            var console = Console.Out;
             using (var server = ConnectPatternServer())
             {
+                Console.SetOut(device);
                 Host.ReturnToApp();
                 WaitFor(SplashShown);
+                Console.SetOut(console);
+                Assert.Contains("wake lock: released" + Environment.NewLine + "wake lock: ScreenBright", device.ToString());
                 server.WriteLine("RGB 8 0 255 0 0 0 0 25");
                 WaitFor(PatternShown);
             }
