@@ -60,6 +60,11 @@ namespace TelmeRix.Droid
             // activity resumes.
             appPage.myVM.SetSplash();
         }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            appPage.myVM.Dispose();
+        }
 
         public string GetDeviceName()
         {

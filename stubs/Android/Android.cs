@@ -25,6 +25,7 @@ namespace Android.App
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnResume() { }
+        protected virtual void OnDestroy() { }
 
         internal void Start()
         {
