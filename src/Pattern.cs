@@ -30,9 +30,9 @@ namespace TelmeRix
         public int PatternSize { get; set; }
     }
 
-    public class PatternEventAgs : EventArgs
+    public class PatternEventArgs : EventArgs
     {
-        public PatternEventAgs(Pattern pattern)
+        public PatternEventArgs(Pattern pattern)
         {
             Pattern = pattern;
         }

@@ -19,7 +19,7 @@ namespace TelmeRix
         private readonly TcpListener listener = TcpListener.Create(Port);
         private TcpClient client;
 
-        public event EventHandler<PatternEventAgs> PatternChanged;
+        public event EventHandler<PatternEventArgs> PatternChanged;
         public event EventHandler PatternServerConnected;
         public event EventHandler PatternServerDisconnected;
 
@@ -71,7 +71,7 @@ namespace TelmeRix
                         var pattern = Parse(line);
                         if (pattern != null)
                         {
-                            Device.BeginInvokeOnMainThread(() => PatternChanged?.Invoke(this, new PatternEventAgs(pattern)));
+                            Device.BeginInvokeOnMainThread(() => PatternChanged?.Invoke(this, new PatternEventArgs(pattern)));
                         }
                     }
                 }

@@ -62,7 +62,7 @@ namespace TelmeRix
 
         public string IP_Message { get; private set; }
 
-        private void CommandQueue_PatternChanged(object sender, PatternEventAgs e)
+        private void CommandQueue_PatternChanged(object sender, PatternEventArgs e)
         {
             // Only RGB patterns change colour and size. Other types keep the previous values and
             // just refresh visibility.
