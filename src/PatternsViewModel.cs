@@ -78,7 +78,7 @@ namespace TelmeRix
                     GetNormalizedFromPatternInfo(pattern.BackgroundGreen, pattern.ColorBitDepth),
                     GetNormalizedFromPatternInfo(pattern.BackgroundBlue, pattern.ColorBitDepth));
 
-                this.PatternSize = CalculateRectange(pattern.PatternSize);
+                this.PatternSize = CalculateRectangle(pattern.PatternSize);
             }
             // This runs on every pattern change, so an incoming pattern undoes a splash forced by
             // SetSplash.
@@ -204,7 +204,7 @@ namespace TelmeRix
         /// The size is a percentage of the area, so each side is its square root. For 25, the side
         /// is 0.5 of each dimension.
         /// </summary>
-        static Rectangle CalculateRectange(int size)
+        static Rectangle CalculateRectangle(int size)
         {
             double width = Math.Sqrt(size / 100.0);
             return new Rectangle(.5, .5, width, width);
