@@ -36,7 +36,7 @@ namespace TelmeRix
             // Dispose removes them.
             patternIO.PatternServerConnected += patternIO_PatternServerConnectionChanged;
             patternIO.PatternServerDisconnected += patternIO_PatternServerConnectionChanged;
-            patternIO.PatternChanged += CommandQueue_PatternChanged;
+            patternIO.PatternChanged += patternIO_PatternChanged;
 
             string IP_Message = "";
             bool first = true;
@@ -62,7 +62,7 @@ namespace TelmeRix
 
         public string IP_Message { get; private set; }
 
-        private void CommandQueue_PatternChanged(object sender, PatternEventArgs e)
+        private void patternIO_PatternChanged(object sender, PatternEventArgs e)
         {
             // Only RGB patterns change colour and size. Other types keep the previous values and
             // just refresh visibility.
@@ -245,7 +245,7 @@ namespace TelmeRix
                 {
                     if (patternIO != null)
                     {
-                        patternIO.PatternChanged -= CommandQueue_PatternChanged;
+                        patternIO.PatternChanged -= patternIO_PatternChanged;
                         patternIO.PatternServerConnected -= patternIO_PatternServerConnectionChanged;
                         patternIO.PatternServerDisconnected -= patternIO_PatternServerConnectionChanged;
                     }
