@@ -1,5 +1,4 @@
 using System;
-using Pattern = System.String;
 using System.Linq;
 using Xamarin.Forms;
 
@@ -22,8 +21,7 @@ namespace TelmeRix
 
             // Children draw in insertion order, so the splash comes first and sits under the
             // background and swatch; it shows only while the later layers leave it uncovered.
-            var splash = GetSplashGrid();
-            absLayout.Children.Add(splash);
+            absLayout.Children.Add(GetSplashGrid());
 
             absLayout.Children.Add(GetBackground());
 
