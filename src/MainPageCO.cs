@@ -21,7 +21,7 @@ namespace TelmeRix
 
             // Children draw in insertion order, so the splash comes first and sits under the
             // background and swatch; it shows only while the later layers leave it uncovered.
-            absLayout.Children.Add(GetSplashGrid());
+            absLayout.Children.Add(GetSplashLayout());
 
             absLayout.Children.Add(GetBackground());
 
@@ -31,7 +31,7 @@ namespace TelmeRix
 
         }
 
-        private AbsoluteLayout GetSplashGrid()
+        private AbsoluteLayout GetSplashLayout()
         {
             var absLt = new AbsoluteLayout();
             absLt.SetBinding(VisualElement.IsVisibleProperty, "SplashVisible");
@@ -41,12 +41,12 @@ namespace TelmeRix
             AbsoluteLayout.SetLayoutFlags(absLt, AbsoluteLayoutFlags.All);
             absLt.BackgroundColor = new Color(0, 0, 0);
 
-            var iFormsLogo = new Image();
-            iFormsLogo.Source = ImageSource.FromFile("TelmeRixSplash.png");
-            iFormsLogo.Aspect = Aspect.AspectFit;
-            AbsoluteLayout.SetLayoutBounds(iFormsLogo, new Rectangle(0, 0, 1, 1));
-            AbsoluteLayout.SetLayoutFlags(iFormsLogo, AbsoluteLayoutFlags.All);
-            absLt.Children.Add(iFormsLogo);
+            var imageSplash = new Image();
+            imageSplash.Source = ImageSource.FromFile("TelmeRixSplash.png");
+            imageSplash.Aspect = Aspect.AspectFit;
+            AbsoluteLayout.SetLayoutBounds(imageSplash, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(imageSplash, AbsoluteLayoutFlags.All);
+            absLt.Children.Add(imageSplash);
 
             var labMessage = new Label();
             labMessage.SetBinding(Label.TextProperty, "IP_Message");
@@ -109,14 +109,14 @@ namespace TelmeRix
 
         BoxView GetSwatch()
         {
-            var absPattern = new BoxView();
+            var swatch = new BoxView();
             // All flags make the bound PatternSize rectangle proportional, so its values are
             // fractions of the page from 0 to 1.
-            AbsoluteLayout.SetLayoutFlags(absPattern, AbsoluteLayoutFlags.All);
-            absPattern.SetBinding(VisualElement.IsVisibleProperty, "PatternVisible");
-            absPattern.SetBinding(BoxView.BackgroundColorProperty, "PatternColor");
-            absPattern.SetBinding(AbsoluteLayout.LayoutBoundsProperty, "PatternSize");
-            return absPattern;
+            AbsoluteLayout.SetLayoutFlags(swatch, AbsoluteLayoutFlags.All);
+            swatch.SetBinding(VisualElement.IsVisibleProperty, "PatternVisible");
+            swatch.SetBinding(BoxView.BackgroundColorProperty, "PatternColor");
+            swatch.SetBinding(AbsoluteLayout.LayoutBoundsProperty, "PatternSize");
+            return swatch;
         }
         #endregion
 
