@@ -47,7 +47,7 @@ namespace TelmeRix.Tests
         private static StreamWriter ConnectPatternServer()
         {
             WaitFor(SplashShown);
-            var server = new TcpClient("127.0.0.1", 20002);
+            var server = new TcpClient("127.0.0.1", PatternIO.Port);
             WaitFor(PatternShown);
             return new StreamWriter(server.GetStream()) { AutoFlush = true };
         }
@@ -156,7 +156,7 @@ namespace TelmeRix.Tests
             using (var udp = new UdpClient())
             {
                 udp.Client.ReceiveTimeout = 5000;
-                udp.Send(new byte[] { 1 }, 1, "127.0.0.1", 20002);
+                udp.Send(new byte[] { 1 }, 1, "127.0.0.1", PatternIO.Port);
                 IPEndPoint from = null;
                 Assert.Equal("Standin Calibration Screen", Encoding.UTF8.GetString(udp.Receive(ref from)));
             }
